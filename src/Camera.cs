@@ -202,6 +202,7 @@ namespace ASCOM.ZENRILIA
         UInt32[] Posi = new UInt32[1];
         UInt32 P_Size = 0;
         bool isSubFrame = false;
+        bool isPaired = false;
         Double[] currentTemp = new Double[1];
         Byte[] currentPWM = new Byte[1];
 
@@ -334,10 +335,9 @@ namespace ASCOM.ZENRILIA
                     F.checkShowBar.Enabled = false;
                 
                 F.label1.Text = ASCOMDriverVersion + " FW:" + FirmwareVersion;
-                F.ShowDialog();
+                if (F.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                    return;
 
-                // Settings are saved whether the dialog was confirmed or cancelled, since the
-                // result of ShowDialog is not checked.
                 P.WriteValue(s_csDriverID, "Gain", F.trackBarGain.Value.ToString());
                 P.WriteValue(s_csDriverID, "Offset", F.trackBarOffset.Value.ToString());
                 if (F.checkBoxTEC.Checked.ToString() == "False")
@@ -397,6 +397,7 @@ namespace ASCOM.ZENRILIA
 
         public void Download()
         {
+            isPaired = false;
             Dll.C_readUSB2B(reg.devname, P_Size, Total_P[0], ImgData, Posi);
         }
 
@@ -616,7 +617,7 @@ namespace ASCOM.ZENRILIA
             else
             {
                 C_CameraState = CameraStates.cameraExposing;
-                expTimer = DateTime.Now;
+                expTimer = exposureStart = DateTime.Now;
                 timer = 0;
 
                 FS.progressBarExpTime.Maximum = 1;
@@ -870,6 +871,7 @@ namespace ASCOM.ZENRILIA
                     Dll.closeCamera("");
                     this.FS.Visible = false;
                     Filter.close_filter();
+                    this.C_Connected = false;
 
                 }
             }
@@ -1395,12 +1397,14 @@ namespace ASCOM.ZENRILIA
                 i = (UInt64)reg.TopSkipPix <<1;
                 j = (UInt64)reg.TopSkipPix<<1;
                 long Temp;
-                if (C_BinY == 4)
+                if (C_BinY == 4 && !isPaired)
                 {
                     // In bin 4 this pass sums each pair of adjacent big-endian samples into one
                     // value, clamped to MaxADU. The results are written back in place at half the
                     // rate, so j never overtakes i. For example, 0x0100 + 0x0200 gives 0x0300.
-                    while (i < (UInt64)(C_NumY * WidthLine << 2))
+                    // It covers every row read out, and runs once per download.
+                    isPaired = true;
+                    while (i < (UInt64)(reg.VerticalSize * WidthLine << 2))
                     {
                         Temp = ImgData[i+1] + ImgData[i] * 256 + ImgData[i + 3] + ImgData[i + 2] * 256;
                         if (Temp > C_MaxADU) Temp = (UInt16)C_MaxADU;
@@ -1481,81 +1485,7 @@ namespace ASCOM.ZENRILIA
         {
             get
             {
-                if (!C_Connected)
-                {
-                    throw new Exception("The method or operation is not implemented.");
-                }
-                while (!C_ImageReady)
-                    Thread.Sleep(20);
-
-                int[,] imageAry = new int[C_NumX, C_NumY];
-                int width = 0;
-                int startX = C_StandardStartX;
-                
-
-                // This getter uses strides of 4096, 2048, 1365 and 1024 and reads samples
-                // little-endian. That does not match the layout ImageArray decodes for the same
-                // buffer.
-                if (C_BinY == 1)
-                    width = 4096;
-                else if (C_BinY == 2)
-                    width = 2048;
-                else if (C_BinY == 3)
-                    width = 1365;
-                else if (C_BinY == 4)
-                {
-                    width = 1024;
-                
-                }
-
-                
-                int i = 0;
-                int j = 0;
-
-                int widthSource = width;
-                int outWidth = C_NumX;
-                int pixelFromX = startX;
-                
-                int pixelFromYRow;
-                if (isSubFrame)
-                    pixelFromYRow = 0;
-                else
-                    pixelFromYRow = C_StandardStartY;
-                for (int y = 0; y < pixelFromYRow; y++)
-                {
-                    i += widthSource * 2;
-                }
-                for (int y = 0; y < C_NumY; y++)
-                {
-                    i += pixelFromX * 2;
-
-                    for (int x = 0; x < outWidth; x++)
-                    {
-                        imageAry[x, y] = (UInt16)(ImgData[i] + ImgData[i + 1] * 256);
-                        i += 2;
-                        j += 1;
-                    }
-                    i += (widthSource - pixelFromX - outWidth) * 2;
-                }
-
-                if (isSubFrame)
-                {
-                    for (int x = 0; x < C_NumX; x++)
-                    {
-                        imageAry[x, 0] = 0;
-                        imageAry[x, 1] = 0;
-                        imageAry[x, C_NumY - 1] = 0;
-                        imageAry[x, C_NumY - 2] = 0;
-                    }
-                    for (int y = 0; y < C_NumY; y++)
-                    {
-                        imageAry[0, y] = 0;
-                        imageAry[C_NumX - 1, y] = 0;
-                    }
-
-                }
-
-                return imageAry;
+                return ImageArray;
             }
         }
 
