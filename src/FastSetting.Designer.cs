@@ -83,13 +83,13 @@ namespace ASCOM.ZENRILIA
             // 
             // progressBarExpTime
             // 
-            this.progressBarExpTime.Location = new System.Drawing.Point(6, 36);
+            this.progressBarExpTime.Location = new System.Drawing.Point(6, 40);
             this.progressBarExpTime.Name = "progressBarExpTime";
             this.progressBarExpTime.Size = new System.Drawing.Size(162, 18);
             // 
             // progressBarDownload
             // 
-            this.progressBarDownload.Location = new System.Drawing.Point(176, 36);
+            this.progressBarDownload.Location = new System.Drawing.Point(176, 40);
             this.progressBarDownload.Name = "progressBarDownload";
             this.progressBarDownload.Size = new System.Drawing.Size(162, 18);
             // 
@@ -101,7 +101,7 @@ namespace ASCOM.ZENRILIA
             // 
             // FastSetting
             // 
-            this.ClientSize = new System.Drawing.Size(344, 60);
+            this.ClientSize = new System.Drawing.Size(344, 64);
             this.ControlBox = false;
             this.Controls.Add(this.labelGain);
             this.Controls.Add(this.numericUpDownGain);

@@ -127,7 +127,7 @@ namespace ASCOM.ZENRILIA.Tests
         }
 
         [Fact]
-        public void TheCodeRefusesWhatItCannotDoYet()
+        public void ErrorsBeforeConnectingAndBeforeTheFirstImageAndBin3IsRefused()
         {
             using (Camera camera = new Camera())
             {
