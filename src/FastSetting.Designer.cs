@@ -34,8 +34,8 @@ namespace ASCOM.ZENRILIA
             this.labelOffset = new System.Windows.Forms.Label();
             this.numericUpDownOffset = new System.Windows.Forms.NumericUpDown();
             this.button1 = new System.Windows.Forms.Button();
-            this.progressBarExpTime = new System.Windows.Forms.ProgressBar();
-            this.progressBarDownload = new System.Windows.Forms.ProgressBar();
+            this.progressBarExpTime = new ASCOM.ZENRILIA.ExposureProgressBar();
+            this.progressBarDownload = new ASCOM.ZENRILIA.ExposureProgressBar();
             this.timerRefresh = new System.Windows.Forms.Timer(this.components);
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownGain)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.numericUpDownOffset)).BeginInit();
@@ -127,8 +127,8 @@ namespace ASCOM.ZENRILIA
         private System.Windows.Forms.Label labelOffset;
         internal System.Windows.Forms.NumericUpDown numericUpDownOffset;
         internal System.Windows.Forms.Button button1;
-        internal System.Windows.Forms.ProgressBar progressBarExpTime;
-        internal System.Windows.Forms.ProgressBar progressBarDownload;
+        internal ASCOM.ZENRILIA.ExposureProgressBar progressBarExpTime;
+        internal ASCOM.ZENRILIA.ExposureProgressBar progressBarDownload;
         private System.Windows.Forms.Timer timerRefresh;
     }
 }

@@ -59,4 +59,44 @@ namespace ASCOM.ZENRILIA
             Common.FastSettingChanged = true;
         }
     }
+
+    /// <summary>
+    /// A progress bar the exposure thread sets. Value and Maximum are kept here at once and handed
+    /// to the window's own thread to be shown, as a Windows progress bar takes them through its
+    /// messages: under Mono, a paint from another thread spoils the window's drawing.
+    /// </summary>
+    internal class ExposureProgressBar : ProgressBar
+    {
+        int value = 0;
+        int maximum = 100;
+        bool posted = false;
+
+        public new int Value
+        {
+            get { return value; }
+            set { this.value = value; ShowValues(); }
+        }
+
+        public new int Maximum
+        {
+            get { return maximum; }
+            set { maximum = value; ShowValues(); }
+        }
+
+        private void ShowValues()
+        {
+            if (InvokeRequired)
+            {
+                if (!posted)
+                {
+                    posted = true;
+                    BeginInvoke(new MethodInvoker(ShowValues));
+                }
+                return;
+            }
+            posted = false;
+            base.Maximum = maximum;
+            base.Value = Math.Min(value, maximum);
+        }
+    }
 }
