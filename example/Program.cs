@@ -31,6 +31,7 @@ namespace Example
                 camera.Connected = true;
                 Console.WriteLine("Connected to {0}: {1} x {2}", camera.Description, camera.CameraXSize, camera.CameraYSize);
 
+                camera.CoolerOn = true;
                 camera.SetCCDTemperature = -10;
                 for (int k = 0; k < 6; k++)
                 {

@@ -265,9 +265,8 @@ namespace ASCOM.ZENRILIA
                 System.Windows.Forms.MessageBox.Show("Already connected, just press OK");
 
             using (SetupDialogForm F = new SetupDialogForm())
+            using (ASCOM.Utilities.Profile P = new ASCOM.Utilities.Profile())
             {
-                ASCOM.Utilities.Profile P = new ASCOM.Utilities.Profile();
-
                 P.DeviceType = "Camera";
                 // Missing Profile keys are seeded with defaults first, so the reads below never
                 // get an empty string.
@@ -703,6 +702,7 @@ namespace ASCOM.ZENRILIA
 
         public void Dispose()
         {
+            Connected = false;
             // Clean up the tracelogger and util objects
             tl.Enabled = false;
             tl.Dispose();
@@ -850,6 +850,7 @@ namespace ASCOM.ZENRILIA
                             this.isShowProgressBar = true;
                             this.FS.Height = 88;
                         }
+                        P.Dispose();
                         // The filter timer is created on each connect. Disconnect only stops it,
                         // so a reconnect adds a new timer.
                         create_aTimer();
@@ -1034,6 +1035,7 @@ namespace ASCOM.ZENRILIA
                         P.WriteValue(s_csDriverID, "ReadoutSpeed", "0");
                     if (Common.C_ReadoutSpeed == 1)
                         P.WriteValue(s_csDriverID, "ReadoutSpeed", "1");
+                    P.Dispose();
                     Common.FastSettingChanged = false;
                 }
                 // The cooler is driven from this getter, so temperature is only regulated while
@@ -1043,10 +1045,10 @@ namespace ASCOM.ZENRILIA
                 if (seconds % 2 == 0 && C_CameraState != CameraStates.cameraReading && C_CameraState != CameraStates.cameraDownload)
                 {
 
-                    Dll.C_TempControl(DevName, C_TargetTemp, C_MaxPWM, currentTemp, currentPWM);
-                    // PWM 0 to 255 is mapped onto a percentage, with 0.5 added as rounding. For
-                    // example, a PWM of 200 gives 78.93.
-                    C_CoolerPower = currentPWM[0] / 255.0 * 100 + 0.5;
+                    Dll.C_TempControl(DevName, C_TargetTemp, C_CoolerOn ? C_MaxPWM : (byte)0, currentTemp, currentPWM);
+                    // PWM 0 to 255 is mapped onto a whole percentage, with 0.5 added as rounding.
+                    // For example, a PWM of 200 gives 78.
+                    C_CoolerPower = (int)(currentPWM[0] / 255.0 * 100 + 0.5);
                     C_CCDTEMP = currentTemp[0];
                 }
                 return C_CCDTEMP;
@@ -1543,7 +1545,7 @@ namespace ASCOM.ZENRILIA
                     tl.LogMessage("LastExposureStartTime Get", "Throwing InvalidOperationException because of a call to LastExposureStartTime before the first image has been taken!");
                     throw new ASCOM.InvalidOperationException("Call to LastExposureStartTime before the first image has been taken!");
                 }
-                C_LastExposureStartTime = this.exposureStart.ToString("yyyy-MM-ddTHH:mm:ss");
+                C_LastExposureStartTime = this.exposureStart.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss");
                 tl.LogMessage("LastExposureStartTime Get", C_LastExposureStartTime.ToString());
                 return C_LastExposureStartTime;
             }
@@ -1745,6 +1747,7 @@ namespace ASCOM.ZENRILIA
         /// </summary>
         public void StartExposure(double Duration, bool Light)
         {
+            CheckConnected("StartExposure");
             if (C_Connected == true)
             {
                 // Bin 3 is refused. The image is still marked ready, so a client waiting on

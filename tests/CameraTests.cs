@@ -140,7 +140,7 @@ namespace ASCOM.ZENRILIA.Tests
                 Assert.Throws<ASCOM.InvalidOperationException>(() => camera.LastExposureDuration);
                 Assert.Throws<ASCOM.InvalidOperationException>(() => camera.LastExposureStartTime);
 
-                DateTime start = DateTime.Now;
+                DateTime start = DateTime.UtcNow;
                 Expose(camera, 1);
                 Assert.Equal(1, camera.LastExposureDuration);
                 DateTime started = DateTime.ParseExact(camera.LastExposureStartTime, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);

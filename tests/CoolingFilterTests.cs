@@ -12,22 +12,23 @@ namespace ASCOM.ZENRILIA.Tests
     public class CoolingFilterTests
     {
         [Theory]
-        [InlineData(false, 255)]
-        [InlineData(true, 200)]
-        public void CCDTemperatureDrivesTheCoolerOnEverySecondPoll(bool tecProtect, int pwm)
+        [InlineData(false, 100)]
+        [InlineData(true, 78)]
+        public void CCDTemperatureDrivesTheCoolerOnEverySecondPoll(bool tecProtect, int power)
         {
             WriteProfile("TECProtect", tecProtect ? "true" : "false");
             using (Camera camera = new Camera())
             {
                 Assert.Throws<PropertyNotImplementedException>(() => camera.CCDTemperature);
                 camera.Connected = true;
+                camera.CoolerOn = true;
                 camera.SetCCDTemperature = -40;
                 double[] t = Enumerable.Range(0, 6).Select(k => camera.CCDTemperature).ToArray();
                 Assert.Equal(t[1], t[2]);
                 Assert.Equal(t[1] - 1, t[3]);
                 Assert.Equal(t[3], t[4]);
                 Assert.Equal(t[3] - 1, t[5]);
-                Assert.Equal(pwm / 255.0 * 100 + 0.5, camera.CoolerPower, 6);
+                Assert.Equal(power, camera.CoolerPower);
                 camera.Connected = false;
             }
         }

@@ -66,6 +66,7 @@ namespace ASCOM.DeviceInterface
         int StartY { get; set; }
         double SetCCDTemperature { get; set; }
         double CCDTemperature { get; }
+        bool CoolerOn { get; set; }
         double CoolerPower { get; }
         void StartExposure(double Duration, bool Light);
         bool ImageReady { get; }

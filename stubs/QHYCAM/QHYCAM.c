@@ -4,7 +4,8 @@
  *
  * The image is a ramp: the sample in line l, column c of a readout is
  * 16 * Offset + Gain + (SKIP_TOP + l) + c, sent high byte first.
- * The sensor starts at 25 C and TempControl moves it one degree toward the target per call.
+ * The sensor starts at 25 C and TempControl moves it one degree toward the target per call, or
+ * toward 25 C when maxPWM is 0 (cooler off).
  * Each vendor request is reported on stderr; request 0xC1 moves the filter wheel.
  */
 #include <stdint.h>
@@ -144,6 +145,8 @@ void TempControl(const char *devname, double targetTemp, uint8_t maxPWM, double 
 {
     double pwm = (25.0 - targetTemp) * 8;
 
+    if (maxPWM == 0)
+        targetTemp = 25.0;
     if (sensorTemp > targetTemp + 1)
         sensorTemp -= 1;
     else if (sensorTemp < targetTemp - 1)
