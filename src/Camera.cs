@@ -198,7 +198,7 @@ namespace ASCOM.ZENRILIA
         /// reused by every exposure.
         /// </summary>
         Byte[] ImgData = new Byte[20000000];
-        int seconds;
+        int temperaturePolls;
         UInt32[] Posi = new UInt32[1];
         UInt32 P_Size = 0;
         bool isSubFrame = false;
@@ -225,7 +225,7 @@ namespace ASCOM.ZENRILIA
         FastSetting FS = new FastSetting();
                
         int[] flag = new int[1];
-        int[] posi = new int[1];
+        int[] filterPosition = new int[1];
         int[] colorFilter = new int[4];
         FilterShareMem Filter = new FilterShareMem();
 
@@ -720,11 +720,11 @@ namespace ASCOM.ZENRILIA
         {
             Filter.get_filter_color(ref colorFilter);
             flag[0] = colorFilter[0];
-            posi[0] = colorFilter[1];
+            filterPosition[0] = colorFilter[1];
             if (flag[0] == 1)
             {
                 Filter.set_filter_flag();
-                pos[0] = (byte)(posi[0]);
+                pos[0] = (byte)(filterPosition[0]);
 
                 Dll.C_vendTXD(DevName, 0xC1, 1, this.pos);
                 System.Threading.Thread.Sleep(1000);
@@ -1041,8 +1041,8 @@ namespace ASCOM.ZENRILIA
                 // The cooler is driven from this getter, so temperature is only regulated while
                 // the client polls it. The vendor call runs on every second poll and is skipped
                 // during readout and download so it does not disturb the USB transfer.
-                seconds++;
-                if (seconds % 2 == 0 && C_CameraState != CameraStates.cameraReading && C_CameraState != CameraStates.cameraDownload)
+                temperaturePolls++;
+                if (temperaturePolls % 2 == 0 && C_CameraState != CameraStates.cameraReading && C_CameraState != CameraStates.cameraDownload)
                 {
 
                     Dll.C_TempControl(DevName, C_TargetTemp, C_CoolerOn ? C_MaxPWM : (byte)0, currentTemp, currentPWM);
@@ -1377,7 +1377,7 @@ namespace ASCOM.ZENRILIA
                 int[,] ImageAry = new int[C_NumX, C_NumY];
                 int WidthLine =0;
                 int startX = C_StandardStartX;
-                int StatrY = C_StandardStartY;
+                int startY = C_StandardStartY;
 
                 // The row stride in source samples depends on BinY and matches the LineSize the
                 // camera was sent, or half of it after the bin 4 pairing. Any other binning
@@ -1433,7 +1433,7 @@ namespace ASCOM.ZENRILIA
                 if (isSubFrame)
                     PixelFromYRow = 0;
                 else
-                    PixelFromYRow = StatrY;
+                    PixelFromYRow = startY;
                 i = (UInt64)reg.TopSkipPix << 1;
                 for (int y = 0; y < PixelFromYRow; y++)
                 {
@@ -1769,11 +1769,11 @@ namespace ASCOM.ZENRILIA
 
                     // ASCOM passes the duration in seconds. Exposure takes milliseconds, so 2.5 s
                     // becomes 2500.
-                    int TimeUS = (int)(Duration * 1000);
+                    int TimeMS = (int)(Duration * 1000);
 
                     C_ImageReady = false;
                     C_CameraState = CameraStates.cameraExposing;
-                    thread = new System.Threading.Thread(() => Exposure(TimeUS));
+                    thread = new System.Threading.Thread(() => Exposure(TimeMS));
                     thread.Start();
 
                     C_LastExposureDuration = Duration;
