@@ -289,8 +289,8 @@ namespace ASCOM.ZENRILIA
 
                 // Convert.ToByte throws on Profile values outside 0 to 255 or values that are not
                 // numbers.
-                F.trackBarGain.Value = (int)Convert.ToByte(P.GetValue(s_csDriverID, "Gain", string.Empty));
-                F.trackBarOffset.Value = (int)Convert.ToByte(P.GetValue(s_csDriverID, "Offset", string.Empty));
+                F.trackBarGain.Value = Convert.ToByte(P.GetValue(s_csDriverID, "Gain", string.Empty));
+                F.trackBarOffset.Value = Convert.ToByte(P.GetValue(s_csDriverID, "Offset", string.Empty));
                 if (P.GetValue(s_csDriverID, "TECProtect", string.Empty) == "false")
                     F.checkBoxTEC.Checked = false;
                 else
@@ -318,8 +318,8 @@ namespace ASCOM.ZENRILIA
                 else
                     F.checkShowBar.Checked = true;
                 
-                F.labelGainNum.Text = P.GetValue(s_csDriverID, "Gain", string.Empty).ToString();
-                F.labelOffsetNum.Text= P.GetValue(s_csDriverID, "Offset", string.Empty).ToString();
+                F.labelGainNum.Text = P.GetValue(s_csDriverID, "Gain", string.Empty);
+                F.labelOffsetNum.Text= P.GetValue(s_csDriverID, "Offset", string.Empty);
 
                 // Lock check Mode 1
                 if (C_Connected == false)
@@ -440,7 +440,6 @@ namespace ASCOM.ZENRILIA
         /// </summary>
         public void Exposure(Int32 Duration)
         {
-            DateTime expTimer;
             Int32 timer;
             ChangeStartValue(this.C_BinX);
             reg.devname = DevName;
@@ -556,7 +555,7 @@ namespace ASCOM.ZENRILIA
             {
                 reg.ShortExposure = 0;
                
-                reg.Exptime = reg.Exptime - (UInt32)30;
+                reg.Exptime = reg.Exptime - 30;
                 
             }
             else
@@ -588,8 +587,7 @@ namespace ASCOM.ZENRILIA
                 while (timer < reg.Exptime && !onForceStop)
                 {
                     Thread.Sleep(10);
-                    DateTime expEnd = DateTime.Now;
-                    timer = (Int32)((expEnd.Ticks - exposureStart.Ticks) / TimeSpan.TicksPerMillisecond);
+                    timer = (Int32)((DateTime.Now.Ticks - exposureStart.Ticks) / TimeSpan.TicksPerMillisecond);
                 }
                 C_CameraState = CameraStates.cameraReading;
                 // onForceStop is cleared here so the next exposure starts unstopped. This has to
@@ -616,7 +614,7 @@ namespace ASCOM.ZENRILIA
             else
             {
                 C_CameraState = CameraStates.cameraExposing;
-                expTimer = exposureStart = DateTime.Now;
+                exposureStart = DateTime.Now;
                 timer = 0;
 
                 FS.progressBarExpTime.Maximum = 1;
@@ -627,10 +625,10 @@ namespace ASCOM.ZENRILIA
                 {
                     System.Threading.Thread.Sleep(10);
                     FS.progressBarExpTime.Value = timer;
-                    timer = (Int32)((DateTime.Now.Ticks - expTimer.Ticks) / TimeSpan.TicksPerMillisecond);
+                    timer = (Int32)((DateTime.Now.Ticks - exposureStart.Ticks) / TimeSpan.TicksPerMillisecond);
                 }
 
-                FS.progressBarExpTime.Value = (Int32)FS.progressBarExpTime.Maximum;
+                FS.progressBarExpTime.Value = FS.progressBarExpTime.Maximum;
                 onForceStop = false;
                 C_CameraState = CameraStates.cameraReading;
                 FS.progressBarDownload.Value = 0;
@@ -1409,7 +1407,7 @@ namespace ASCOM.ZENRILIA
                     while (i < (UInt64)(reg.VerticalSize * WidthLine << 2))
                     {
                         Temp = ImgData[i+1] + ImgData[i] * 256 + ImgData[i + 3] + ImgData[i + 2] * 256;
-                        if (Temp > C_MaxADU) Temp = (UInt16)C_MaxADU;
+                        if (Temp > C_MaxADU) Temp = C_MaxADU;
                         ImgData[j] = (byte)(Temp / 256);
                         // Because >> binds tighter than &, this evaluates as Temp & (0xFF00 >> 8),
                         // which is Temp & 0xFF.
@@ -1422,10 +1420,6 @@ namespace ASCOM.ZENRILIA
                     j = 0;
                 }
                 
-                int WidthSource = WidthLine;
-                int OutWidth = C_NumX;
-                int PixelFromX = startX;
-                
                 int PixelFromYRow;
                 // A subframe was already cropped vertically by the camera through SKIP_TOP, so no
                 // rows are skipped here. A full frame skips StandardStartY rows, which is nonzero
@@ -1437,14 +1431,14 @@ namespace ASCOM.ZENRILIA
                 i = (UInt64)reg.TopSkipPix << 1;
                 for (int y = 0; y < PixelFromYRow; y++)
                 {
-                    i += (UInt64)WidthSource<<1;
+                    i += (UInt64)WidthLine<<1;
                 }
                 
                 for (int y = 0; y < C_NumY; y++)
                 {
-                    i += (UInt64)PixelFromX << 1;
+                    i += (UInt64)startX << 1;
                     
-                    for (int x = 0; x < OutWidth; x++)
+                    for (int x = 0; x < C_NumX; x++)
                     {
                         // Samples arrive as big-endian 16-bit values, high byte first.
                         ImageAry[x, y] = (UInt16)(ImgData[i + 1] + ImgData[i] * 256);
@@ -1452,9 +1446,9 @@ namespace ASCOM.ZENRILIA
                         j += 1;
                     }
                     // This step skips the rest of the source row past the crop. It assumes
-                    // PixelFromX + OutWidth is no more than the stride; otherwise the offset goes
+                    // startX + NumX is no more than the stride; otherwise the offset goes
                     // negative and wraps around as UInt64.
-                    i += (UInt64)(WidthSource - PixelFromX - OutWidth) << 1;
+                    i += (UInt64)(WidthLine - startX - C_NumX) << 1;
                 }
 
                 // The outer two rows and one column on each edge of a subframe are zeroed. This
@@ -1546,7 +1540,7 @@ namespace ASCOM.ZENRILIA
                     throw new ASCOM.InvalidOperationException("Call to LastExposureStartTime before the first image has been taken!");
                 }
                 C_LastExposureStartTime = this.exposureStart.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss");
-                tl.LogMessage("LastExposureStartTime Get", C_LastExposureStartTime.ToString());
+                tl.LogMessage("LastExposureStartTime Get", C_LastExposureStartTime);
                 return C_LastExposureStartTime;
             }
         }
@@ -1970,7 +1964,7 @@ namespace ASCOM.ZENRILIA
             {
                 driverProfile.DeviceType = "Camera";
                 driverProfile.WriteValue(s_csDriverID, traceStateProfileName, traceState.ToString());
-                driverProfile.WriteValue(s_csDriverID, comPortProfileName, comPort.ToString());
+                driverProfile.WriteValue(s_csDriverID, comPortProfileName, comPort);
 
             }
 
