@@ -1096,8 +1096,8 @@ namespace ASCOM.ZENRILIA
         {
             get
             {
-                tl.LogMessage("CanAbortExposure Get", true.ToString());
-                return true;
+                tl.LogMessage("CanAbortExposure Get", C_CanAbortExposure.ToString());
+                return C_CanAbortExposure;
             }
         }
 
@@ -1108,8 +1108,8 @@ namespace ASCOM.ZENRILIA
         {
             get
             {
-                tl.LogMessage("CanAsymmetricBin Get", false.ToString());
-                return false;
+                tl.LogMessage("CanAsymmetricBin Get", C_CanAsymmetricBin.ToString());
+                return C_CanAsymmetricBin;
             }
         }
 
@@ -1132,8 +1132,8 @@ namespace ASCOM.ZENRILIA
         {
             get
             {
-                tl.LogMessage("CanGetCoolerPower Get", true.ToString());
-                return true;
+                tl.LogMessage("CanGetCoolerPower Get", C_CanGetCoolerPower.ToString());
+                return C_CanGetCoolerPower;
             }
         }
 
@@ -1144,8 +1144,8 @@ namespace ASCOM.ZENRILIA
         {
             get
             {
-                tl.LogMessage("CanPulseGuide Get", false.ToString());
-                return false;
+                tl.LogMessage("CanPulseGuide Get", C_CanPulseGuide.ToString());
+                return C_CanPulseGuide;
             }
         }
 
@@ -1156,8 +1156,8 @@ namespace ASCOM.ZENRILIA
         {
             get
             {
-                tl.LogMessage("CanSetCCDTemperature Get", true.ToString());
-                return true;
+                tl.LogMessage("CanSetCCDTemperature Get", C_CanSetCCDTemperature.ToString());
+                return C_CanSetCCDTemperature;
             }
         }
 
@@ -1168,8 +1168,8 @@ namespace ASCOM.ZENRILIA
         {
             get
             {
-                tl.LogMessage("CanStopExposure Get", true.ToString());
-                return true;
+                tl.LogMessage("CanStopExposure Get", C_CanStopExposure.ToString());
+                return C_CanStopExposure;
             }
         }
 
@@ -1338,8 +1338,8 @@ namespace ASCOM.ZENRILIA
         {
             get
             {
-                tl.LogMessage("HasShutter Get", false.ToString());
-                return false;
+                tl.LogMessage("HasShutter Get", C_HasShutter.ToString());
+                return C_HasShutter;
             }
         }
 
