@@ -454,7 +454,8 @@ namespace ASCOM.ZENRILIA
             {
                 // A frame counts as full only when it starts at 0,0 and matches CameraXSize by
                 // CameraYSize. Those sizes shrink when EffectiveAreaOnly is on, so a full
-                // effective-area frame is treated as a subframe.
+                // effective-area frame also counts as full: the whole sensor is read out, and
+                // ImageArray skips the margin.
                 isSubFrame = (C_StartX != 0 || C_StartY != 0 || C_NumX != C_CameraXSize || C_NumY != C_CameraYSize);
 
                 if (!isSubFrame)
